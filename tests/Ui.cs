@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+/// <summary>Drives the dialogs: a timer hands each form that shows up to a handler while a modal step runs.</summary>
+static class Ui
+{
+    internal static void WhileOpen(Action modal, Action<Form> onForm)
+    {
+        HashSet<Form> seen = new HashSet<Form>();
+        using (Timer timer = new Timer { Interval = 200 })
+        {
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    if (form.Visible && seen.Add(form))
+                        onForm(form);
+            };
+            timer.Start();
+            modal();
+        }
+    }
+
+    internal static IEnumerable<Control> All(Control parent)
+    {
+        foreach (Control c in parent.Controls)
+        {
+            yield return c;
+            foreach (Control d in All(c))
+                yield return d;
+        }
+    }
+
+    internal static void Press(Form form, string text)
+    {
+        All(form).OfType<Button>().First(b => b.Text.Replace("&", "") == text).PerformClick();
+    }
+
+    internal static object Member(object o, string name, params object[] args)
+    {
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+        FieldInfo field = o.GetType().GetField(name, flags);
+        if (field != null)
+            return field.GetValue(o);
+        return o.GetType().GetMethod(name, flags).Invoke(o, args);
+    }
+}
