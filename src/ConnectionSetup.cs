@@ -38,9 +38,9 @@ namespace TORDEVIA
                 {
                     ConnectionPtrs.Instance().pfcConnection = ptrConnectionManager.GetDefaultConnection();
                 }
-                // When the default connection is used, a null result leads to a call on a null
-                // reference. That exception is caught and the method returns false.
-                if (ConnectionPtrs.Instance().pfcConnection.Equals(null) || !bUseDefault)
+                // With no default connection the result is null, and the explicit request below
+                // is made instead.
+                if (ConnectionPtrs.Instance().pfcConnection == null || !bUseDefault)
                 {
                     // Explicit request for a connection, used when no default is wanted or none
                     // exists.
@@ -74,8 +74,9 @@ namespace TORDEVIA
                 // connection cannot be reached once the reference is gone.
                 ConnectionPtrs.Instance().ptrMemoryAccess.Connection.Mode = ConnectionMode.Closed;
                 // Releasing the runtime callable wrapper frees the COM object now rather than at
-                // garbage collection.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(ConnectionPtrs.Instance().ptrMemoryAccess);
+                // garbage collection; an object that is no COM object has none.
+                if (System.Runtime.InteropServices.Marshal.IsComObject(ConnectionPtrs.Instance().ptrMemoryAccess))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(ConnectionPtrs.Instance().ptrMemoryAccess);
                 ConnectionPtrs.Instance().ptrMemoryAccess = null;
             }
         }

@@ -19,6 +19,7 @@ namespace TORDEVIA
         #region COnstructor/Destructors
         public  UiPlugInAdapter()
         {
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
         }
         #endregion
 

@@ -7,20 +7,26 @@ using System.Windows.Forms;
 /// <summary>Drives the dialogs: a timer hands each form that shows up to a handler while a modal step runs.</summary>
 static class Ui
 {
-    internal static void WhileOpen(Action modal, Action<Form> onForm)
+    /// <summary>Returns false when the forms were still open after 20 s and had to be closed.</summary>
+    internal static bool WhileOpen(Action modal, Action<Form> onForm)
     {
         HashSet<Form> seen = new HashSet<Form>();
+        int ticks = 0;
         using (Timer timer = new Timer { Interval = 200 })
         {
             timer.Tick += (s, e) =>
             {
+                bool late = ++ticks > 100;
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                    if (form.Visible && seen.Add(form))
+                    if (late)
+                        form.Close();
+                    else if (form.Visible && seen.Add(form))
                         onForm(form);
             };
             timer.Start();
             modal();
         }
+        return ticks <= 100;
     }
 
     internal static IEnumerable<Control> All(Control parent)
