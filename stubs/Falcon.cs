@@ -37,8 +37,8 @@ namespace EIBA.Interop.Falcon
 
         public FalconConnection GetDefaultConnection()
         {
-            string parameters = Environment.GetEnvironmentVariable("FALCON_CONNECTION");
-            return string.IsNullOrEmpty(parameters) ? null : GetConnection("", 0);
+            FalconConnection connection = GetConnection("", 0);
+            return connection.Parameters == "" ? null : connection;
         }
 
         public FalconConnection GetConnection(string name, int flags)
