@@ -214,6 +214,7 @@ namespace TORDEVIA
                 return;
             }
             labelStatus.Text = "Performing operation...";
+            btnDownload.Enabled = false;
             Cursor = Cursors.WaitCursor;
             Application.DoEvents(); 
             InitializeArray();
@@ -221,15 +222,18 @@ namespace TORDEVIA
             {
                 labelStatus.Text = "Last XML parsing failure.";
                 Cursor = Cursors.Default;
+                btnDownload.Enabled = true;
                 return;
             }
             if (false == DownloadData())
             {
                 labelStatus.Text = "Last download failure.";
                 Cursor = Cursors.Default;
+                btnDownload.Enabled = true;
                 return;
             }
             Cursor = Cursors.Default;
+            btnDownload.Enabled = true;
             labelStatus.Text = "Last download success.";
             if(bOutOfRange)
             {
@@ -382,7 +386,7 @@ namespace TORDEVIA
                                 //
                                 // check number of properties to avoid a redundant loop
                                 //
-                                if (cntProperty >= Globals.MAX_PROPERTY)
+                                if (cntProperty > Globals.MAX_PROPERTY)
                                 {
                                     cntProperty = Globals.MAX_PROPERTY;
                                     bOutOfRange = true;
@@ -603,6 +607,14 @@ namespace TORDEVIA
             {
                 MessageBox.Show(e.Message, "XML file", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
+            }
+            finally
+            {
+                // the readers are closed on every return, so the file is not held open
+                if (reader != null)
+                    reader.Close();
+                if (reader2 != null)
+                    reader2.Close();
             }
         }
 

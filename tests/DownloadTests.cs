@@ -75,6 +75,10 @@ public class DownloadTests
         boxes.Clear();
         Assert.Equal("Last XML parsing failure.", Download(file, "Yes", boxes));
         Assert.Equal("Data extraction error: Error : Knx_Datapoint_GroupAddress tag not found.", boxes[1]);
+        // the readers are closed on a missing tag and on malformed XML, so the file can be written again at once
+        File.WriteAllText(file, "<Property_Identifiers>");
+        Assert.Equal("Last XML parsing failure.", Download(file, "Yes", boxes));
+        File.WriteAllText(file, "");
 
         Assert.Equal("Last download failure.", Download(Sample, "Yes", boxes, ConnectionMode.Closed));
         Assert.Equal(0, MemoryAccessClass.DeviceMemory[0x00FF]);
