@@ -16,8 +16,8 @@ namespace TORDEVIA
         {
             if(dptc == "" )
             {
-                dlgMain.byteArray[0][line] = 0xff;
-                dlgMain.byteArray[1][line] = 0xff;
+                dlgMain.byteArray[Globals.DPTC__ARRAY_INDEX_MSB][line] = 0xff;
+                dlgMain.byteArray[Globals.DPTC__ARRAY_INDEX_LSB][line] = 0xff;
                 return;
             }
             // The text must contain a dot, as in "9.001" giving bytes 9 and 1. With no dot,
@@ -29,8 +29,8 @@ namespace TORDEVIA
             string MsbPart = dptc.Substring(index+1);
             uint res1 = UInt32.Parse(LsbPart);
             uint res2 = UInt32.Parse(MsbPart);
-            dlgMain.byteArray[0][line] = (byte)res1;
-            dlgMain.byteArray[1][line] = (byte)res2;
+            dlgMain.byteArray[Globals.DPTC__ARRAY_INDEX_MSB][line] = (byte)res1;
+            dlgMain.byteArray[Globals.DPTC__ARRAY_INDEX_LSB][line] = (byte)res2;
         }
         internal void GetDataPointDirection(string dpd, int line)
         {
@@ -39,35 +39,35 @@ namespace TORDEVIA
                 //
                 // no data, device will then ignore this entry (therefore no address for the line + Group/device)
                 //
-                dlgMain.byteArray[2][line] = 0xff;
+                dlgMain.byteArray[Globals.DPD__ARRAY_INDEX][line] = 0xff;
                 return;
             }
             if(dpd == "IN")
             {
-                dlgMain.byteArray[2][line] = 0;
+                dlgMain.byteArray[Globals.DPD__ARRAY_INDEX][line] = 0;
             }
             else if(dpd == "OUT")
             {
-                dlgMain.byteArray[2][line] = 1;
+                dlgMain.byteArray[Globals.DPD__ARRAY_INDEX][line] = 1;
             }
             else if(dpd == "IN/OUT")
             {
-                dlgMain.byteArray[2][line] = 2;
+                dlgMain.byteArray[Globals.DPD__ARRAY_INDEX][line] = 2;
             }
             else
             {
                 //
                 // no data, device will then ignore this entry (therefore no address for the line + Group/device)
                 //
-                dlgMain.byteArray[2][line] = 0xff;
+                dlgMain.byteArray[Globals.DPD__ARRAY_INDEX][line] = 0xff;
             }
         }
         internal void GetPCOVariableIndex(string pvi, int line)
         {
             if(pvi == "" )
             {
-                dlgMain.byteArray[3][line] = 0xff;
-                dlgMain.byteArray[4][line] = 0xff;
+                dlgMain.byteArray[Globals.PCO_VI__ARRAY_INDEX_MSB][line] = 0xff;
+                dlgMain.byteArray[Globals.PCO_VI__ARRAY_INDEX_LSB][line] = 0xff;
                 return;
             }
             // Split into a high byte at [3] and a low byte at [4]: 300 gives 0x01, 0x2C. Values
@@ -78,74 +78,74 @@ namespace TORDEVIA
             //
             if(res < 256)
             {
-                dlgMain.byteArray[3][line] = 0x00;
-                dlgMain.byteArray[4][line] = (byte)res;                
+                dlgMain.byteArray[Globals.PCO_VI__ARRAY_INDEX_MSB][line] = 0x00;
+                dlgMain.byteArray[Globals.PCO_VI__ARRAY_INDEX_LSB][line] = (byte)res;                
             }
             else
             {
                 uint q = (uint)(res / 256);
-                dlgMain.byteArray[3][line] = (byte)q;
-                dlgMain.byteArray[4][line] = (byte)(res - 256*q);
+                dlgMain.byteArray[Globals.PCO_VI__ARRAY_INDEX_MSB][line] = (byte)q;
+                dlgMain.byteArray[Globals.PCO_VI__ARRAY_INDEX_LSB][line] = (byte)(res - 256*q);
             }
         }
         internal void GetPCOVariableType(string pdt, int line)
         {
             if(pdt == "" )
             {
-                dlgMain.byteArray[5][line] = 0xff;
+                dlgMain.byteArray[Globals.PCO_VT__ARRAY_INDEX][line] = 0xff;
                 return;
             }
             if(pdt == "REG")
             {
-                dlgMain.byteArray[5][line] = 0;
+                dlgMain.byteArray[Globals.PCO_VT__ARRAY_INDEX][line] = 0;
             }
             else if(pdt == "COIL")
             {
-                dlgMain.byteArray[5][line] = 2;
+                dlgMain.byteArray[Globals.PCO_VT__ARRAY_INDEX][line] = 2;
             }
             else
             {
-                dlgMain.byteArray[5][line] = 0xff;
+                dlgMain.byteArray[Globals.PCO_VT__ARRAY_INDEX][line] = 0xff;
             }
         }
         internal void GetPCOConversionRule(string pcr, int line)
         {
             if(pcr == "" )
             {
-                dlgMain.byteArray[6][line] = 0xff;
+                dlgMain.byteArray[Globals.PCO_CR__ARRAY_INDEX][line] = 0xff;
                 return;
             }
             if(pcr == "*" )
             {
-                dlgMain.byteArray[6][line] = 0;
+                dlgMain.byteArray[Globals.PCO_CR__ARRAY_INDEX][line] = 0;
             }
             else if(pcr == "/" )
             {
-                dlgMain.byteArray[6][line] = 1;
+                dlgMain.byteArray[Globals.PCO_CR__ARRAY_INDEX][line] = 1;
             }
             else if(pcr == "+" )
             {
-                dlgMain.byteArray[6][line] = 2;
+                dlgMain.byteArray[Globals.PCO_CR__ARRAY_INDEX][line] = 2;
             }
             else if(pcr == "-" )
             {
-                dlgMain.byteArray[6][line] = 3;
+                dlgMain.byteArray[Globals.PCO_CR__ARRAY_INDEX][line] = 3;
             }
             else
             {
-                dlgMain.byteArray[6][line] = 0xff;
+                dlgMain.byteArray[Globals.PCO_CR__ARRAY_INDEX][line] = 0xff;
             }
         }
         internal void GetPCOConversionScale(string pcs, int line)
         {
             if(pcs == "" )
             {
-                dlgMain.byteArray[7][line] = 0xff;
+                dlgMain.byteArray[Globals.PCO_CS__ARRAY_INDEX][line] = 0xff;
                 return;
             }
             // byte.Parse throws on anything outside 0..255; the exception ends the whole XML read.
             byte res = byte.Parse(pcs);
-            dlgMain.byteArray[7][line] = res;
+            dlgMain.byteArray[Globals.PCO_CS__ARRAY_INDEX][line] = res;
        }
         internal void GetKnxDataPointLineAddress(string kdpla, int line)
         {
@@ -155,7 +155,7 @@ namespace TORDEVIA
                 //
                 // error forces the bad case scenario
                 //
-                dlgMain.byteArray[8][line] = 120;
+                dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line] = Globals.KNX_DPLA_POS;
                 SetKdpError(line);    // error
                 return;
             }
@@ -163,17 +163,17 @@ namespace TORDEVIA
             //
             // line address is : 0, 1, 2... 15; then LSB must be shifted 3 bits to the LEFT
             //
-            if(res <= 15)
+            if(res <= Globals.KNX_DP_LA_MAX)
             {
                 // The line number goes into bits 3..6, so 5 becomes 0x28. This leaves bits 0..2
                 // for the group address and bit 7 for the error flag.
-                dlgMain.byteArray[8][line] = res = (byte)(res<<3);
+                dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line] = res = (byte)(res<<3);
             }
             else
             {
                 //
                 // error forces the bad case scenario
-                dlgMain.byteArray[8][line] = 120;
+                dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line] = Globals.KNX_DPLA_POS;
                 // 120 (0x78) sets every line bit, the same as line 15. The error flag then marks
                 // the record as invalid.
                 SetKdpError(line);    // error
@@ -186,23 +186,23 @@ namespace TORDEVIA
                 //
                 // error forces the bad case scenario
                 //
-                dlgMain.byteArray[8][line] |= 7;
+                dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line] |= Globals.KNX_DPGA_POS;
                 SetKdpError(line);    // error
                 return;
             }
             byte res = byte.Parse(kdpga);
-            if (res <= 7)
+            if (res <= Globals.KNX_DP_GA_MAX)
             {
                 // ORed rather than assigned, so the line bits written just before are kept. This
                 // call must therefore follow GetKnxDataPointLineAddress for the same line.
-                dlgMain.byteArray[8][line] |= res;
+                dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line] |= res;
             }
             else
             {
                 //
                 // error forces the bad case scenario
                 //
-                dlgMain.byteArray[8][line] |= 7;
+                dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line] |= Globals.KNX_DPGA_POS;
                 SetKdpError(line);    // error
             }
         }
@@ -210,23 +210,23 @@ namespace TORDEVIA
         {
             if(kdpzfa == "" )
             {
-                dlgMain.byteArray[9][line] = 0xff;
+                dlgMain.byteArray[Globals.KNX_DPZFA__ARRAY_INDEX][line] = 0xff;
                 SetKdpError(line);    // error
                 return;
             }
             // ushort.Parse accepts values up to 65535 so the range check can flag 256..65535
             // instead of throwing; above 65535 it still throws.
             ushort res = ushort.Parse(kdpzfa);
-            if (res <= 255)
+            if (res <= Globals.KNX_DP_ZFA_MAX)
             {
-                dlgMain.byteArray[9][line] = (byte)res;
+                dlgMain.byteArray[Globals.KNX_DPZFA__ARRAY_INDEX][line] = (byte)res;
             }
             else
             {
                 //
                 // error forces the bad case scenario
                 //
-                dlgMain.byteArray[9][line] = 0xff;
+                dlgMain.byteArray[Globals.KNX_DPZFA__ARRAY_INDEX][line] = 0xff;
                 SetKdpError(line);    // error
             }
         }
@@ -238,14 +238,14 @@ namespace TORDEVIA
             //
             // OR the MSB bit with 1000 0000
             //
-            uint val = dlgMain.byteArray[8][line];
+            uint val = dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line];
             // Sets bit 7 of byte [8] and keeps the line and group bits: 0x2B becomes 0xAB.
-            dlgMain.byteArray[8][line] = (byte)(val|0x80);
+            dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line] = (byte)(val|Globals.KNX_DPER_POS);
         }
         private void ResetKdpError(int line)
         {
-            dlgMain.byteArray[8][line] = 0;
-            dlgMain.byteArray[9][line] = 0;
+            dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line] = 0;
+            dlgMain.byteArray[Globals.KNX_DPZFA__ARRAY_INDEX][line] = 0;
         }
     }
 }
