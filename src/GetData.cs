@@ -24,11 +24,10 @@ namespace TORDEVIA
             // IndexOf returns -1 and Substring throws; parts above 255 are truncated by the byte
             // cast.
             int index = dptc.IndexOf(".");
-            int len = dptc.Length;
-            string LsbPart = dptc.Substring(0,index);
-            string MsbPart = dptc.Substring(index+1);
-            uint res1 = UInt32.Parse(LsbPart);
-            uint res2 = UInt32.Parse(MsbPart);
+            string MsbPart = dptc.Substring(0,index);
+            string LsbPart = dptc.Substring(index+1);
+            uint res1 = UInt32.Parse(MsbPart);
+            uint res2 = UInt32.Parse(LsbPart);
             dlgMain.byteArray[Globals.DPTC__ARRAY_INDEX_MSB][line] = (byte)res1;
             dlgMain.byteArray[Globals.DPTC__ARRAY_INDEX_LSB][line] = (byte)res2;
         }
@@ -83,7 +82,7 @@ namespace TORDEVIA
             }
             else
             {
-                uint q = (uint)(res / 256);
+                uint q = res / 256;
                 dlgMain.byteArray[Globals.PCO_VI__ARRAY_INDEX_MSB][line] = (byte)q;
                 dlgMain.byteArray[Globals.PCO_VI__ARRAY_INDEX_LSB][line] = (byte)(res - 256*q);
             }
@@ -167,7 +166,7 @@ namespace TORDEVIA
             {
                 // The line number goes into bits 3..6, so 5 becomes 0x28. This leaves bits 0..2
                 // for the group address and bit 7 for the error flag.
-                dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line] = res = (byte)(res<<3);
+                dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line] = (byte)(res<<3);
             }
             else
             {
@@ -230,17 +229,13 @@ namespace TORDEVIA
                 SetKdpError(line);    // error
             }
         }
-        ///
-        /// note : the value type must enable bit shifting, therefore no byte type, for instance (shifts and overflow lost) 
-        ///
         internal void SetKdpError(int line)
         {
             //
             // OR the MSB bit with 1000 0000
             //
-            uint val = dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line];
             // Sets bit 7 of byte [8] and keeps the line and group bits: 0x2B becomes 0xAB.
-            dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line] = (byte)(val|Globals.KNX_DPER_POS);
+            dlgMain.byteArray[Globals.KNX_DPLAGA__ARRAY_INDEX][line] |= Globals.KNX_DPER_POS;
         }
         private void ResetKdpError(int line)
         {
