@@ -318,10 +318,9 @@ namespace TORDEVIA
                         buffer[cntCols] = byteArray[cntCols][cntLines];
                     }
                     string sBuff = "";
-                    byte cntBytes = 0;
                     foreach (byte b in buffer)
                     {
-                        sBuff += " 0x" + buffer[cntBytes++].ToString("X2");
+                        sBuff += " 0x" + b.ToString("X2");
                     }
                     sBuff = sBuff.Trim();
                     ConnectionPtrs.Instance().ptrMemoryAccess.Write(uint16tempAddress, sBuff, true);
